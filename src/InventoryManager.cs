@@ -257,12 +257,11 @@ namespace BrireLor
         }
 
         /// <summary>
-        /// Unlike the arrow handling, the index may reach Contents.Count here, one past the last
-        /// row.
+        /// Like the arrow handling, wraps past the last row back to 0.
         /// </summary>
         public void NextIndex()
         {
-            if (SelectedItemIndex < Inventory.Contents.Count)
+            if (SelectedItemIndex < Inventory.Contents.Count - 1)
             {
                 SelectedItemIndex++;
             }
@@ -283,7 +282,7 @@ namespace BrireLor
             }
             else
             {
-                SelectedItemIndex = Inventory.Contents.Count;
+                SelectedItemIndex = Inventory.Contents.Count - 1;
             }
 
             if (InventoryScreenOpen) { UpdateInventoryScreen(); }
@@ -359,7 +358,7 @@ namespace BrireLor
                             else if (TransferOther.gameObject.GetComponentInChildren<ApparrelManager>() != null)
                             {
                                 List<int> ids = new List<int>(TransferOther.gameObject.GetComponentInChildren<ApparrelManager>().CurrentlyActiveIDs);
-                                c.GetComponent<Image>().enabled = ids.Contains(Inventory.GetIDByOwnedIndex(i));
+                                c.GetComponent<Image>().enabled = ids.Contains(TransferOther.GetIDByOwnedIndex(i));
                             }
                         }
                         if (c.name == "highlight") { c.SetActive(SelectedItemIndex == i); }
@@ -506,9 +505,8 @@ namespace BrireLor
                             }
                         }
                         if (c.name == "name") { c.GetComponent<Text>().text = GetItemByID(Inventory.GetIDByOwnedIndex(i)).GetComponent<InventoryItem>().FriendlyName; }
-                        // Contents is looked up by position i here, not by item ID; a missing key
-                        // shows a quantity of 1.
-                        if (c.name == "quantity") { c.GetComponent<Text>().text = Inventory.Contents.ContainsKey(i) ? Inventory.Contents[i].ToString() : "1"; }
+                        // A missing key shows a quantity of 1.
+                        if (c.name == "quantity") { c.GetComponent<Text>().text = Inventory.Contents.ContainsKey(rowScript.ItemID) ? Inventory.Contents[rowScript.ItemID].ToString() : "1"; }
                         if (c.name == "weight") { c.GetComponent<Text>().text = GetItemByID(Inventory.GetIDByOwnedIndex(i)).GetComponent<InventoryItem>().PhysicalWeight.ToString(); }
                         if (c.name == "value") { c.GetComponent<Text>().text = GetItemByID(Inventory.GetIDByOwnedIndex(i)).GetComponent<InventoryItem>().MonetaryValue.ToString(); }
                         if (c.name == "condition") { InventoryItem item = GetItemByID(Inventory.GetIDByOwnedIndex(i)).GetComponent<InventoryItem>(); c.GetComponent<Text>().text = item.PhysicalCondition.ToString() + "/" + item.MaxPhysicalCondition.ToString(); }
