@@ -277,6 +277,7 @@ namespace BrireLor
             // Set the player stats
             StatisticsManager playerCharacterStatsManager = defaultSpecies.GetComponent<StatisticsManager>();
             playerCharacterStatsManager.Stats = new Statistics();
+            playerCharacterStatsManager.Stats.IsPlayer = true;
 
             #region Player Geometry Policy
             for (int agentChildIndex = 0; agentChildIndex < defaultSpecies.transform.childCount; agentChildIndex++)
@@ -391,7 +392,8 @@ namespace BrireLor
             // Enable UI
             RuntimeManager.PlayerActorInstance.GetComponentInChildren<HUDManager>().UIWrapper.SetActive(true);
 
-            // Save to the set location
+            // Save to the set location, making the folder as the other writers do
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath.Replace(@"/", @"\") + @"\" + DirectoryName + @"\");
             System.IO.File.WriteAllBytes(Application.persistentDataPath.Replace(@"/", @"\") + @"\" + DirectoryName + @"\" + "_Temp.png", byteArray);
         }
 
