@@ -279,7 +279,11 @@ namespace BrireLor
                 SaveFileLoader.SaveGameFile();
             // Save a game to an existing file
             else
+            {
+                // The chosen save's own metadata keeps its suffix and title
+                SaveFileLoader.ActiveSaveFileMeta = SavedGames[subMenuSelectedIndex - 1];
                 SaveFileLoader.SaveGameFile(Application.persistentDataPath.Replace(@"/", @"\") + @"\" + SaveFileLoader.DirectoryName + @"\" + SavedGames[subMenuSelectedIndex - 1].PlayerFullName.Replace(" ", "_") + @"_" + SavedGames[subMenuSelectedIndex - 1].FileNameSuffix);
+            }
             ResumeGame();
 
             SaveFileLoader.RuntimeManager.PlayerActorInstance.GetComponentInChildren<NotificationManager>().Notify("Game Saved!");

@@ -168,11 +168,27 @@ namespace BrireLor.Tests
             NewGame();
             Run("press Start", "down", "press A", "press A");
             Assert.Contains("Notification: Game Saved!", ScreenLines);
-            Run("press Start", "down", "press A", "down", "press A");
             Run("press Start", "down", "press A", "press A");
+            Stats.Gold = 7;
+            Run("press Start", "down", "press A", "down");
+            ChooseRow("Player Character - Save Game 1");
+            Run("press A");
             string[] files = Directory.GetFiles(SaveFolder).Select(Path.GetFileName).OrderBy(name => name).ToArray();
             Assert.Equal(new[] { "Player_Character_00001.png", "Player_Character_00001.sngm", "Player_Character_00001.ssng", "Player_Character_00002.png", "Player_Character_00002.sngm", "Player_Character_00002.ssng" }, files);
             Assert.Contains("Player Character - Save Game 2", File.ReadAllText(Path.Combine(SaveFolder, "Player_Character_00002.sngm")));
+            Assert.Contains("\"FileNameSuffix\":\"00001\"", File.ReadAllText(Path.Combine(SaveFolder, "Player_Character_00001.sngm")));
+            Run("press Start", "down", "down", "press A");
+            Assert.Contains(ScreenLines, line => line.Contains("Player Character - Save Game 2"));
+            ChooseRow("Player Character - Save Game 1");
+            Run("press A", "wait 1");
+            Assert.Equal(7, Stats.Gold);
+        }
+
+        // Chooses the title on the open list of two saves, whose order the folder sets
+        void ChooseRow(string title)
+        {
+            if (!ScreenLines.Contains("~ " + title + " ~")) { Run("down"); }
+            Assert.Contains("~ " + title + " ~", ScreenLines);
         }
 
         [Fact]
