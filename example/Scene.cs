@@ -101,7 +101,8 @@ namespace BrireLor.Example
         {
             GameObject row = Make(name, prefabs, typeof(RectTransform));
             row.AddComponent<InventoryRow>();
-            Make("icon", row, typeof(RectTransform)).AddComponent<Image>();
+            // The icon starts hidden; a screen shows it on a worn item's row
+            Make("icon", row, typeof(RectTransform)).AddComponent<Image>().enabled = false;
             GameObject highlight = Make("highlight", row, typeof(RectTransform));
             Make("selected", highlight, typeof(RectTransform)).AddComponent<Image>();
             foreach (string column in new[] { "name", "quantity", "weight", "value", "condition" })

@@ -62,8 +62,8 @@ namespace BrireLor
         /// </summary>
         public int SelectedItemID;
         /// <summary>
-        /// How many units each use, drop or transfer moves; set to 1 on start and overwritten by
-        /// pickups.
+        /// How many units each use, drop or transfer moves; set to 1 on start, and by a pickup to
+        /// its amount for its add only.
         /// </summary>
         public int SelectedAmount;
 
@@ -237,6 +237,7 @@ namespace BrireLor
                     {
                         SelectedItemIndex = 0;
                         TransferTargetSelf = !TransferTargetSelf;
+                        UpdateTransferScreen();
                     }
                     else if (InventoryScreenOpen)
                     {

@@ -47,6 +47,7 @@ namespace BrireLor
                     inventoryManager.SelectedItemID = ItemID;
                     inventoryManager.SelectedAmount = ItemAmount;
                     inventoryManager.AddItem();
+                    inventoryManager.SelectedAmount = 1;
                     Destroy(gameObject);
                 }
                 else

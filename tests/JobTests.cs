@@ -96,6 +96,8 @@ namespace BrireLor.Tests
             Assert.Empty(Game.Scene.Instances.WorldObjectInstances);
             Assert.Empty(Game.Scene.Instances.WorldObjectInstanceIDs);
             Assert.Contains("World: Chest, Bench", ScreenLines);
+            Run("inventory", "drop", "close");
+            Assert.Contains("World: Chest, Bench, Iron Sword", ScreenLines);
             Run("interact Bench");
             Assert.True(Motor.UsingStation);
         }
@@ -106,11 +108,14 @@ namespace BrireLor.Tests
             NewGame();
             Run("activate Chest");
             Assert.Contains("TransferOther: Chest", ScreenLines);
-            Assert.Equal(2, Rows.Length);
+            Assert.Equal(new[] { "[selected]  Healing Potion    0.5  10  ", "Travel Cloak    1.5  5  " }, Rows);
             Run("use");
             Assert.Equal(2, Game.Find<Container>("Chest").Contents[2]);
             Assert.Equal(1, Inventory.Inventory.Contents[2]);
-            Run("drop", "use");
+            Run("drop");
+            Assert.Equal(new[] { "[icon]  [selected]  Iron Sword    3  25  ", "Healing Potion    0.5  10  " }, Rows);
+            Assert.Contains("[OtherPointer]", ScreenLines);
+            Run("use");
             Assert.True(Inventory.TransferTargetSelf);
             Assert.Equal(1, Game.Find<Container>("Chest").Contents[3]);
             Assert.False(Inventory.Inventory.Contents.ContainsKey(3));
