@@ -13,12 +13,13 @@ namespace BrireLor
         public InventoryManager Inventory;
 
         /// <summary>
-        /// Lowers stamina, not below 0; when it runs out and staggerWhenSpent is set, the actor is
-        /// staggered.
+        /// Lowers stamina by the whole amount, even below 0, so that what is overspent is still
+        /// spent after the next frame's recovery; when it runs out and staggerWhenSpent is set, the
+        /// actor is staggered.
         /// </summary>
         public void ExpendStamina(float amount, bool staggerWhenSpent)
         {
-            Stats.Stamina = Math.Max(0f, Stats.Stamina - amount);
+            Stats.Stamina -= amount;
             if (staggerWhenSpent && Stats.Stamina <= 0) { Stats.Staggered = true; }
         }
 

@@ -136,6 +136,11 @@ namespace BrireLor.Tests
             Assert.Contains("InputMagnitude=1.5", Game.Screen());
             Run("stop", "wait 10");
             Assert.Equal(96f, Stats.Stamina, 3);
+            Run("sprint", "wait 200");
+            Assert.False(Motor.Sprinting);
+            float spent = Stats.Stamina;
+            Run("wait 10");
+            Assert.Equal(spent + 1f, Stats.Stamina, 3);
             Run("mount Bench", "move backward 10");
             Assert.Equal("(100.00, 61.10, 300.00)", Game.Player.transform.position.ToString());
             Assert.Contains("MountType=2, MountingStart=True, Mounted=True", Game.Screen());

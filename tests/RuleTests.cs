@@ -55,12 +55,12 @@ namespace BrireLor.Tests
         }
 
         [Fact]
-        public void StaminaStaysWithinItsBoundsAndSpentItStaggersAndStopsASprint()
+        public void StaminaStopsAtItsMaxAndSpentItStaggersAndStopsASprint()
         {
             NewGame();
             Run("wait 5");
             Assert.Equal(100f, Stats.Stamina);
-            Game.Player.GetComponent<StatisticsManager>().ExpendStamina(150f, true);
+            Game.Player.GetComponent<StatisticsManager>().ExpendStamina(100f, true);
             Assert.Equal(0f, Stats.Stamina);
             Run("sprint");
             Assert.False(Motor.Sprinting);
