@@ -227,14 +227,16 @@ namespace BrireLor
                     }
                 }
 
-                // B with no submenu resumes the game, even from the start menu. Nothing here
-                // closes the settings submenu.
+                // B with no submenu resumes the game, even from the start menu; with a submenu
+                // open it closes that submenu.
                 if (rejectState == true && oldRejectState == false)
                 {
                     if (saveLoadSubmenuOpen == false && settingsSubmenuOpen == false)
                         ResumeGame();
                     else if (saveLoadSubmenuOpen == true)
                         saveLoadSubmenuOpen = false;
+                    else
+                        settingsSubmenuOpen = false;
                 }
             }
             else

@@ -241,7 +241,7 @@ namespace BrireLor.Tests
         }
 
         [Fact]
-        public void ExitSwitchesThenQuitsAndSettingsKeepsTheMenu()
+        public void ExitSwitchesThenQuitsAndBLeavesSettings()
         {
             Run("up", "press A");
             Assert.Contains("- Exit -", ScreenLines);
@@ -257,6 +257,8 @@ namespace BrireLor.Tests
             Assert.Contains("- Settings -", ScreenLines);
             Assert.Contains("New Game", ScreenLines);
             Assert.True(Game.Scene.Menu.MenuActive);
+            Run("press B", "down", "press A");
+            Assert.Contains("Resume", ScreenLines);
         }
     }
 }
