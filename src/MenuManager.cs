@@ -221,7 +221,7 @@ namespace BrireLor
                         {
                             if (saveLoadSubmenuInSavingMode == true)
                                 SaveGame();
-                            else
+                            else if (SavedGames.Length > 0)
                                 LoadGame();
                         }
                     }
@@ -433,9 +433,9 @@ namespace BrireLor
                 newSavedGameRowRectTransform.sizeDelta = new Vector2(250, newSavedGameText.fontSize + rowPadding);
             }
 
-            // Refreshes the details panel as well; with an empty list in load mode this indexes
-            // SavedGames[0].
-            UpdateSaveLoadMetaDataTextDisplay();
+            // Refreshes the details panel as well, unless the list is empty in load mode.
+            if (SavedGames.Length + (saveLoadSubmenuInSavingMode == true ? 1 : 0) > 0)
+                UpdateSaveLoadMetaDataTextDisplay();
         }
 
         private void OpenLoadingSubmenu()

@@ -205,6 +205,9 @@ namespace BrireLor.Tests
         public void LoadingBringsThePlayerItemsAndCalendarBack()
         {
             NewGame();
+            Run("press Start", "down", "down", "press A", "press A", "press B", "press B");
+            Assert.Equal("", Errors.ToString());
+            Assert.DoesNotContain("- Resume -", ScreenLines);
             Run("inventory", "drop", "close");
             Stats.Gold = 7;
             Run("press Start", "down", "press A", "press A");
