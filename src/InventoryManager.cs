@@ -230,7 +230,7 @@ namespace BrireLor
                 }
 
                 // On the transfer screen the drop key switches sides and resets the cursor instead
-                // of dropping.
+                // of dropping; with nothing selected it drops nothing.
                 if (dropInputOldState && !DropInputNewState)
                 {
                     if (TransferScreenOpen)
@@ -239,7 +239,7 @@ namespace BrireLor
                         TransferTargetSelf = !TransferTargetSelf;
                         UpdateTransferScreen();
                     }
-                    else if (InventoryScreenOpen)
+                    else if (InventoryScreenOpen && SelectedItemID != 0)
                     {
                         DropItem();
                         if (InventoryScreenOpen) { UpdateInventoryScreen(); }

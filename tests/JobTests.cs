@@ -84,6 +84,9 @@ namespace BrireLor.Tests
             Assert.Equal(3, dropped.GetComponent<Selectable>().ItemID);
             Assert.Equal(new[] { dropped }, Game.Scene.Instances.WorldObjectInstances);
             Assert.Contains("World: Chest, Apple, Bench, Iron Sword", ScreenLines);
+            Run("drop");
+            Assert.Equal("", Errors.ToString());
+            Assert.Single(Game.Scene.Instances.WorldObjectInstances);
         }
 
         [Fact]
