@@ -85,6 +85,8 @@ namespace BrireLor
         bool upArrowInputOldState;
         bool openInputOldState;
         bool activateInputOldState;
+        // Set while the activate press that opened a container is still held; it arms nothing.
+        bool activateHeldSinceOpen;
         bool dropInputOldState;
 
         Color enabledTextColor;
@@ -185,7 +187,7 @@ namespace BrireLor
                         if (TransferScreenOpen && !TransferTargetSelf) { SelectedItemID = TransferOther.GetIDByOwnedIndex(SelectedItemIndex); }
 
                         if (DropInputNewState) { dropInputOldState = true; }
-                        if (ActivateInputNewState) { activateInputOldState = true; }
+                        if (ActivateInputNewState && !activateHeldSinceOpen) { activateInputOldState = true; }
                     }
 
                     // Activate fires on release, not on press.
@@ -249,6 +251,7 @@ namespace BrireLor
                 if (!ActivateInputNewState)
                 {
                     activateInputOldState = false;
+                    activateHeldSinceOpen = false;
                 }
                 if (!DropInputNewState)
                 {
@@ -386,7 +389,7 @@ namespace BrireLor
         }
 
         /// <summary>
-        /// Arms the activate latch with the current key state, so the press that opened the
+        /// Clears the activate latch and marks a held activate key, so the press that opened the
         /// container is not replayed as a take on release.
         /// </summary>
         public void OpenTransferMenu(Container transferOther)
@@ -401,7 +404,8 @@ namespace BrireLor
             TransferScreenOpen = true;
             TransferTargetSelf = false;
             TransferScreen.SetActive(true);
-            activateInputOldState = ActivateInputNewState;
+            activateInputOldState = false;
+            activateHeldSinceOpen = ActivateInputNewState;
             UpdateTransferScreen();
         }
 

@@ -109,7 +109,10 @@ namespace BrireLor.Tests
         public void TransferScreenTakesSwitchesSidesAndGives()
         {
             NewGame();
+            Inventory.ActivateInputNewState = true;
             Run("activate Chest");
+            Inventory.ActivateInputNewState = false;
+            Run("wait 1");
             Assert.Contains("TransferOther: Chest", ScreenLines);
             Assert.Equal(new[] { "[selected]  Healing Potion    0.5  10  ", "Travel Cloak    1.5  5  " }, Rows);
             Run("use");
