@@ -75,9 +75,9 @@ namespace BrireLor
 
             if (DriveForward)
             {
-                // Run multiplies by BaseSpeed again, so forward speed is BaseSpeed squared over 2,
-                // and backward is BaseSpeed squared.
-                Run(BaseSpeed / 2f);
+                // Run multiplies by BaseSpeed again, so forward and backward speed are BaseSpeed
+                // squared.
+                Run(BaseSpeed);
             }
 
             if (DriveBackward)

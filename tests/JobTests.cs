@@ -136,7 +136,7 @@ namespace BrireLor.Tests
         {
             NewGame();
             Run("move forward 50");
-            Assert.Equal("(106.98, 60.60, 292.80)", Game.Player.transform.position.ToString());
+            Assert.Equal("(106.98, 60.60, 293.30)", Game.Player.transform.position.ToString());
             Run("sprint", "wait 9");
             Assert.Equal(94.9f, Stats.Stamina, 3);
             Assert.Contains("InputMagnitude=1.5", Game.Screen());

@@ -75,7 +75,7 @@ namespace BrireLor.Tests
             Stats.Alive = false;
             Run("move forward 10");
             Assert.False(Game.Player.GetComponent<Animator>().enabled);
-            Assert.Equal("(106.98, 60.60, 292.40)", Game.Player.transform.position.ToString());
+            Assert.Equal("(106.98, 60.60, 292.50)", Game.Player.transform.position.ToString());
             Assert.DoesNotContain("InputVertical", Game.Screen());
         }
 
