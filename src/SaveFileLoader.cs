@@ -379,10 +379,12 @@ namespace BrireLor
             camera.targetTexture = screenTexture;
             camera.Render();
             Texture2D renderedTexture = new Texture2D(Screen.width, Screen.height);
-            // ReadPixels reads the active render target, so it waits for end of frame before
-            // reading.
+            // ReadPixels reads the active render target, so it waits for end of frame, then makes
+            // the camera's texture the active target for the read.
             yield return waitForEndOfFrame;
+            RenderTexture.active = screenTexture;
             renderedTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
+            RenderTexture.active = null;
             // The camera's old target is put back only after the pixels are read.
             camera.targetTexture = oldTargetTexture;
 

@@ -26,6 +26,9 @@ namespace UnityEngine
 
         public int width { get; private set; }
         public int height { get; private set; }
+
+        // The target ReadPixels reads; null is the screen.
+        public static RenderTexture active;
     }
 
     public enum FilterMode
