@@ -178,12 +178,12 @@ namespace BrireLor
         {
             if (!UsingStation)
             {
+                float turn = direction.y - transform.eulerAngles.y;
                 transform.rotation = Quaternion.Euler(new Vector3(transform.eulerAngles.x, direction.y, transform.eulerAngles.z));
                 if (Animated)
                 {
-                    // The turn animation uses direction.x, the current pitch, not the turn amount,
-                    // to pick the sign.
-                    Animator.SetFloat(AnimationHorizontalField, direction.x > 0 ? 1 : -1);
+                    // The turn amount picks the sign of the turn animation.
+                    Animator.SetFloat(AnimationHorizontalField, turn > 0 ? 1 : -1);
                     Animator.SetFloat(AnimationMagnitudeField, BaseSpeed);
                 }
             }
