@@ -390,6 +390,9 @@ namespace BrireLor
 
             // Convert the image to RGB using compression
             byte[] byteArray = renderedTexture.EncodeToPNG();
+            // Both textures are freed once the picture is encoded
+            Destroy(screenTexture);
+            Destroy(renderedTexture);
 
             // Enable UI
             RuntimeManager.PlayerActorInstance.GetComponentInChildren<HUDManager>().UIWrapper.SetActive(true);
