@@ -160,11 +160,11 @@ namespace BrireLor
             ActiveSaveFileMeta.ScreenWidth = Screen.width;
             ActiveSaveFileMeta.ScreenHeight = Screen.height;
             DateTime now = DateTime.Now;
-            // 12-hour clock text. For hour 13 this gives "01:05PM"; hours 0 to 12 show as they are
-            // with "AM", so noon shows "12:..AM" and midnight "00:..AM".
-            ActiveSaveFileMeta.LastPlayedOn = string.Format("{0} {1}/{2}/{3}", (now.Hour > 12 ? (now.Hour - (now.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + now.Minute.ToString("D2") + (now.Hour > 12 ? "PM" : "AM") : now.Hour.ToString("D2") + ":" + now.Minute.ToString("D2") + (now.Hour > 12 ? "PM" : "AM")), now.Day.ToString("D2"), now.Month.ToString("D2"), now.Year);
+            // 12-hour clock text. For hour 13 this gives "01:05PM"; noon shows "12:..PM" and
+            // midnight "12:..AM".
+            ActiveSaveFileMeta.LastPlayedOn = string.Format("{0} {1}/{2}/{3}", (now.Hour >= 12 ? (now.Hour - (now.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + now.Minute.ToString("D2") + (now.Hour >= 12 ? "PM" : "AM") : (now.Hour == 0 ? 12 : now.Hour).ToString("D2") + ":" + now.Minute.ToString("D2") + (now.Hour > 12 ? "PM" : "AM")), now.Day.ToString("D2"), now.Month.ToString("D2"), now.Year);
             // Same format as above for the game calendar, but the day is not zero-padded.
-            ActiveSaveFileMeta.InGameDate = string.Format("{0} {1}/{2}/{3}", (RuntimeManager.Calendar.Hour > 12 ? (RuntimeManager.Calendar.Hour - (RuntimeManager.Calendar.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + RuntimeManager.Calendar.Minute.ToString("D2") + (RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM") : RuntimeManager.Calendar.Hour.ToString("D2") + ":" + RuntimeManager.Calendar.Minute.ToString("D2") + (RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM")), RuntimeManager.Calendar.Day, RuntimeManager.Calendar.Month.ToString("D2"), RuntimeManager.Calendar.Year);
+            ActiveSaveFileMeta.InGameDate = string.Format("{0} {1}/{2}/{3}", (RuntimeManager.Calendar.Hour >= 12 ? (RuntimeManager.Calendar.Hour - (RuntimeManager.Calendar.Hour == 12 ? 0 : 12)).ToString("D2") + ":" + RuntimeManager.Calendar.Minute.ToString("D2") + (RuntimeManager.Calendar.Hour >= 12 ? "PM" : "AM") : (RuntimeManager.Calendar.Hour == 0 ? 12 : RuntimeManager.Calendar.Hour).ToString("D2") + ":" + RuntimeManager.Calendar.Minute.ToString("D2") + (RuntimeManager.Calendar.Hour > 12 ? "PM" : "AM")), RuntimeManager.Calendar.Day, RuntimeManager.Calendar.Month.ToString("D2"), RuntimeManager.Calendar.Year);
             ActiveSaveFile.Year = RuntimeManager.Calendar.Year;
             // Month is only written into the display text; SaveFile stores no month, so loading
             // restores minute, hour, day and year only.
