@@ -312,6 +312,13 @@ namespace BrireLor
 
             FileMetaDataDisplay.text = string.Format("{0}\n{1}\n{2}\n{3}\n{4}", metaData.PlayerFullName, metaData.PlayerLevel, metaData.PlayerActiveQuestFriendlyName, metaData.InGameDate, metaData.LastPlayedOn);
 
+            // The preview made for the row shown before is destroyed with its texture
+            if (FilePreviewImageDisplay.sprite && FilePreviewImageDisplay.sprite != DefaultImagePreview)
+            {
+                Destroy(FilePreviewImageDisplay.sprite.texture);
+                Destroy(FilePreviewImageDisplay.sprite);
+            }
+
             if (System.IO.File.Exists(saveLocation + ".png"))
             {
                 byte[] fileData = System.IO.File.ReadAllBytes(saveLocation + ".png");
