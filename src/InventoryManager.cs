@@ -336,7 +336,7 @@ namespace BrireLor
                 GameObject itemPrefab = GetItemByID(itemID);
 
                 // Items with no entry in ItemDictionary get no row, yet keep their index, leaving
-                // a gap of one row height.
+                // a gap of one row height; the row made for them is destroyed.
                 if (itemPrefab != null && itemPrefab.GetComponent<InventoryItem>() != null)
                 {
                     rowScript.ItemID = itemPrefab.GetComponent<InventoryItem>().ID;
@@ -371,6 +371,10 @@ namespace BrireLor
                         if (c.name == "value") { c.GetComponent<Text>().text = GetItemByID(TransferTargetSelf ? Inventory.GetIDByOwnedIndex(i) : TransferOther.GetIDByOwnedIndex(i)).GetComponent<InventoryItem>().MonetaryValue.ToString(); }
                     }
                     TransferRows.Add(rowInstance);
+                }
+                else
+                {
+                    GameObject.Destroy(rowInstance);
                 }
             }
         }
@@ -523,6 +527,11 @@ namespace BrireLor
                         InventoryRows.Add(row);
                         rows.Add(Inventory.GetIDByOwnedIndex(i), row);
                     }
+                }
+                else
+                {
+                    // A row made for an item with no entry in ItemDictionary is not kept
+                    GameObject.Destroy(row);
                 }
             }
         }
