@@ -329,7 +329,7 @@ namespace BrireLor
             int itemCount = TransferTargetSelf || TransferOther == null ? Inventory.Contents.Count : TransferOther.Contents?.Count ?? 0;
             for (int i = 0; i < itemCount; i++)
             {
-                GameObject rowInstance = GameObject.Instantiate(TransferRowPrefab) as GameObject;
+                GameObject rowInstance = GameObject.Instantiate(TransferRowPrefab);
                 InventoryRow rowScript = rowInstance.GetComponent<InventoryRow>();
                 rowScript.InventoryManager = this;
                 int itemID = TransferTargetSelf ? Inventory.GetIDByOwnedIndex(i) : TransferOther.GetIDByOwnedIndex(i);
@@ -466,7 +466,7 @@ namespace BrireLor
             {
                 // Reuses the row already built for this item ID, or creates a new one when none is
                 // cached.
-                GameObject row = rows == null || !rows.ContainsKey(Inventory.GetIDByOwnedIndex(i)) ? GameObject.Instantiate(InventoryRowPrefab) as GameObject : rows[Inventory.GetIDByOwnedIndex(i)];
+                GameObject row = rows == null || !rows.ContainsKey(Inventory.GetIDByOwnedIndex(i)) ? GameObject.Instantiate(InventoryRowPrefab) : rows[Inventory.GetIDByOwnedIndex(i)];
                 InventoryRow rowScript = row.GetComponent<InventoryRow>();
                 RectTransform rectTransform = row.GetComponent<RectTransform>();
                 row.SetActive(true);
