@@ -106,7 +106,6 @@ namespace BrireLor
                 for (int childIndex = 0; childIndex < menuObject.transform.childCount; childIndex++)
                 {
                     Transform menuItem = menuObject.transform.GetChild(childIndex);
-                    Text menuItemText = menuItem.GetComponent<Text>();
                     menuItem.GetComponent<Text>().text = (selectedIndex == childIndex ? "- " + menuItem.name + " -" : menuItem.name);
                     menuItem.GetComponent<Text>().color = (selectedIndex == childIndex ? activeColor : inactiveColor);
                     menuItem.GetComponent<Text>().fontSize = (selectedIndex == childIndex ? activeFontSize : inactiveFontSize);
