@@ -59,7 +59,7 @@ namespace BrireLor
                 {
                     // Holds the magnitude parameter at the sprint value while sprinting; Run and
                     // Strafe set it back to BaseSpeed later in the same frame.
-                    Animator.SetFloat(AnimationMagnitudeField, 1.5f);
+                    Animator.SetFloat(AnimationMagnitudeField, sprintMagnitude);
                     if (Actor.Stats.Stamina <= 0)
                     {
                         Sprinting = false;
